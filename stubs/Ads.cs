@@ -1,0 +1,20 @@
+// Stand-in for the Google Mobile Ads plug-in's demo script (an outside ad service, not rebuilt): it only logs and counts the ads it would show.
+using UnityEngine;
+
+public class GoogleMobileAdsDemoScript : MonoBehaviour
+{
+    public static GoogleMobileAdsDemoScript Instance;
+
+    public int interstitialsShown;
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    public void ShowInterstitialAd()
+    {
+        interstitialsShown++;
+        Debug.Log("Ads: an interstitial ad would show here");
+    }
+}

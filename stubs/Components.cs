@@ -1,0 +1,62 @@
+// Stand-in for the Unity engine's animation, particle, sound and canvas-group components: a plain C# replacement so the game's scripts run outside the engine (they only keep their state).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        [NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+
+        public void SetBool(string name, bool value) { bools[name] = value; }
+        public bool GetBool(string name) { return bools.TryGetValue(name, out bool value) && value; }
+        public void StopPlayback() { }
+    }
+
+    public class ParticleSystem : Component
+    {
+        [NonSerialized] bool playing;
+        [SerializeField] internal int maxParticles = 1000;
+        [SerializeField] internal bool emissionEnabled = true;
+
+        /// <summary>True while played and the object is active in hierarchy.</summary>
+        public bool isPlaying { get { return playing && gameObject != null && gameObject.activeInHierarchy; } }
+        public void Play() { playing = true; }
+        public void Stop() { playing = false; }
+
+        public MainModule main { get { return new MainModule(this); } }
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+
+        public struct MainModule
+        {
+            readonly ParticleSystem system;
+            internal MainModule(ParticleSystem system) { this.system = system; }
+            public int maxParticles { get { return system.maxParticles; } set { system.maxParticles = value; } }
+        }
+
+        public struct EmissionModule
+        {
+            readonly ParticleSystem system;
+            internal EmissionModule(ParticleSystem system) { this.system = system; }
+            public bool enabled { get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public float volume = 1;
+        public AudioClip clip;
+        [NonSerialized] public AudioClip lastPlayed;
+
+        /// <summary>Records the clip played.</summary>
+        public void Play()
+        {
+            lastPlayed = clip;
+        }
+    }
+
+    public class CanvasGroup : Component
+    {
+        public bool blocksRaycasts = true;
+    }
+}
