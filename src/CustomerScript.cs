@@ -314,10 +314,10 @@ public class CustomerScript : MonoBehaviour, IPointerUpHandler, IPointerDownHand
             }
         }
 
-        if (GameManager.instance.totalBlackcurrantJuiceAvailable < customerData.numJuiceRequired[0])
+        if (GameManager.instance.totalOrangeJuiceAvailable < customerData.numJuiceRequired[0])
             enough = false;
 
-        if (GameManager.instance.totalOrangeJuiceAvailable < customerData.numJuiceRequired[1])
+        if (GameManager.instance.totalBlackcurrantJuiceAvailable < customerData.numJuiceRequired[1])
             enough = false;
 
         if (GameManager.instance.totalPomegranateJuiceAvailable < customerData.numJuiceRequired[2])

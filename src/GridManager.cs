@@ -974,6 +974,11 @@ public class GridManager : MonoBehaviour
 
 
         droppedCell.StartConstruction(newFruit);
+        droppedCell.gridCellSaveData.fruitData = new SaveFruitData();
+        droppedCell.gridCellSaveData.fruitData.fruitType = newFruit.type;
+        droppedCell.gridCellSaveData.fruitData.numFruits = newFruit.numOfFruits;
+        droppedCell.gridCellSaveData.fruitData.underConstruction = true;
+        droppedCell.gridCellSaveData.fruitData.constructionTimeLeft = newFruit.totalConstructionTime;
 
         occupiedGridCells.Remove(draggedCell);
         availableGridCells.Add(draggedCell);
