@@ -468,29 +468,25 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (SaveData.doubleHarvestOn)
-        {
-            SaveData.doubleHarvestTimeLeft -= Time.deltaTime;
-            UIManager._instance.mainGameplayScreen.xFruitsTimerGameobject.transform.GetChild(0).GetComponent<Text>().text =
-                CommonFunctions.instance.ConvertTimeToMinutesAndSeconds(SaveData.doubleHarvestTimeLeft);
-            if (SaveData.doubleHarvestTimeLeft <= 0)
-            {
-                SaveData.doubleHarvestOn = false;
-                SetDoubleHarvest(PlayerPrefs.GetString("PermanentDoubleHarvest") == "Yes");
-            }
-        }
+        if (CountDown(ref SaveData.doubleHarvestOn, ref SaveData.doubleHarvestTimeLeft, UIManager._instance.mainGameplayScreen.xFruitsTimerGameobject))
+            SetDoubleHarvest(PlayerPrefs.GetString("PermanentDoubleHarvest") == "Yes");
 
-        if (SaveData.fruits2xOn)
-        {
-            SaveData.fruits2xTimeLeft -= Time.deltaTime;
-            UIManager._instance.mainGameplayScreen.doubleSeedsGameobject.transform.GetChild(0).GetComponent<Text>().text =
-                CommonFunctions.instance.ConvertTimeToMinutesAndSeconds(SaveData.fruits2xTimeLeft);
-            if (SaveData.fruits2xTimeLeft <= 0)
-            {
-                SaveData.fruits2xOn = false;
-                SetDoubleSeeds(PlayerPrefs.GetString("PermanentDoubleSeeds") == "Yes");
-            }
-        }
+        if (CountDown(ref SaveData.fruits2xOn, ref SaveData.fruits2xTimeLeft, UIManager._instance.mainGameplayScreen.doubleSeedsGameobject))
+            SetDoubleSeeds(PlayerPrefs.GetString("PermanentDoubleSeeds") == "Yes");
+    }
+
+    /// <summary>
+    /// Shows a running booster's time left on its timer's child 0; true when it has just run out.
+    /// </summary>
+    bool CountDown(ref bool on, ref float timeLeft, GameObject timer)
+    {
+        if (!on)
+            return false;
+
+        timeLeft -= Time.deltaTime;
+        timer.transform.GetChild(0).GetComponent<Text>().text = CommonFunctions.instance.ConvertTimeToMinutesAndSeconds(timeLeft);
+        on = timeLeft > 0;
+        return !on;
     }
     #endregion
 }
