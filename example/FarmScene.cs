@@ -482,7 +482,6 @@ public static class FarmScene
     static GameManager.ShopUnlock ShopButton(Transform parent, GameManager game, COMMON.ShopType type, string method, int level)
     {
         GameManager.ShopUnlock shopUnlock = new GameManager.ShopUnlock();
-        shopUnlock.type = type;
         shopUnlock.levelRequired = level;
         shopUnlock.buyButton = ButtonObject(type + " shop", parent, game, method).GetComponent<Button>();
         shopUnlock.buyButton.interactable = false;

@@ -12,7 +12,6 @@ public class GameManager : MonoBehaviour
     [System.Serializable]
     public class ShopUnlock
     {
-        public COMMON.ShopType type;
         public int levelRequired;
         public Button buyButton;
     }
