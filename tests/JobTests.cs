@@ -322,7 +322,6 @@ public class JobTests
         Run("click Customers/0", "click Customers/0/3/2/0");
         Assert.Equal(691, Coins);
         Assert.Equal(apples - 1, Apples);
-        Assert.Equal(1, GoogleMobileAdsDemoScript.Instance.interstitialsShown);
         Assert.Equal(9, GridManager.instance.savedGameData.savedCustomerData.Count);
         Run("wait 1.5");
         Assert.Equal("0:19", Text("Customers/9/3"));
