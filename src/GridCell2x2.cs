@@ -60,7 +60,9 @@ public class GridCell2x2 : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         FindCenterPos();
     }
 
-    private void Start()
+    // Awake rather than Start: it runs before GridManager loads a shop onto this spot, so it can't
+    // hide the indicators that the load shows.
+    private void Awake()
     {
         // Reassigned here because a serialized value set in the inspector would otherwise replace
         // the field initializer.
@@ -119,6 +121,8 @@ public class GridCell2x2 : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
                 isOccupied = true;
                 shopChild.transform.GetChild(4).gameObject.SetActive(true);
+                availableJuiceIndicator.SetActive(false);
+                timerIndicator.SetActive(false);
             }
             else
             {
@@ -254,6 +258,7 @@ public class GridCell2x2 : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
             GameManager.instance.InstantiateJuice(shop.quantityOfJuiceReady, transform.position, shop.shopType);
             shop.quantityOfJuiceReady = 0;
             shop.containsJuice = false;
+            gridCellSaveData2x2.shopData.quantityJuiceReady = 0;
         }
     }
 

@@ -300,6 +300,7 @@ public class GridManager : MonoBehaviour
         }
 
         shopToLoad.quantityOfJuiceReady = _gridSaveData2x2.shopData.quantityJuiceReady;
+        shopToLoad.containsJuice = shopToLoad.quantityOfJuiceReady > 0;
 
         cell.SetShop(shopToLoad);
         cell.SetNeighouringGridCells(true);
@@ -1020,6 +1021,7 @@ public class GridManager : MonoBehaviour
     public void ClearGridCell(GridCell _cell)
     {
         _cell.RemoveFruit();
+        _cell.enabled = false;
         availableGridCells.Add(_cell);
         occupiedGridCells.Remove(_cell);
         FindAvailableGridCells2x2();

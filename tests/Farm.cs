@@ -48,6 +48,25 @@ static class Farm
         return output.ToString();
     }
 
+    /// <summary>
+    /// Runs the commands and returns what the engine logged meanwhile.
+    /// </summary>
+    public static string Log(params string[] commands)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter error = Console.Error;
+        Console.SetError(log);
+        try
+        {
+            Run(commands);
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        return log.ToString();
+    }
+
     public static GameObject Find(string path)
     {
         return PlayerLoop.Find(path);

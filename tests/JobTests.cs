@@ -220,6 +220,8 @@ public class JobTests
     public void J09_AJuiceShopUnlockedByLevelIsBuiltOnAFreeSpot()
     {
         NewGame();
+        Run("click \"Buy Apple\"");
+        Run("drag " + CellPath(Plots()[0]) + " \"GridCell (69)\"", "click \"GridCell (69)\"", "click Plot/Sell", "click \"Sell screen/Yes\"");
         Run("click \"Shops button\"", "click \"Shops/Orange shop\"");
         Assert.Empty(Shops());
 
@@ -230,7 +232,8 @@ public class JobTests
         Assert.True(shop.mainGridCell.contains2x2Machine && shop.bottomRightGridCell.isOccupied);
         Assert.False(Active("Shops"));
 
-        Run("wait 30");
+        Assert.True(shop.ContainsGridCell(Cell(69)));
+        Assert.DoesNotContain("Exception", Log("wait 30", "drag Basket \"GridCell (69)\""));
         Assert.Equal("0:30", shop.shopChild.transform.GetChild(4).GetComponent<Text>().text);
         Run("wait 30.1");
         Assert.False(shop.shop.constructionInProgress);
@@ -275,6 +278,11 @@ public class JobTests
         Run("drag Basket \"" + shop.name + "\"");
         Assert.Equal(1, Game.totalOrangeJuiceAvailable);
         Assert.False(shop.availableJuiceIndicator.activeSelf);
+
+        Run("pause");
+        Restart();
+        Run("drag Basket \"" + shop.name + "\"");
+        Assert.Equal(1, Game.totalOrangeJuiceAvailable);
     }
 
     [Fact]
@@ -285,6 +293,8 @@ public class JobTests
         Game.AddPointsToLevel(3 + 6);
         Run("click \"Shops button\"", "click \"Shops/Orange shop\"", "wait 60.1");
         GridCell2x2 orange = Shops().Single();
+        Game.UpdateStorage(COMMON.FruitType.Orange, 5);
+        Run("click \"" + orange.name + "\"", "click \"Shop panel/Not producing/Make juice\"", "click \"Shop panel/Close\"");
         foreach (int cell in new[] { 47, 67, 87, 51, 71, 91 })
             Run("click \"GridCell (" + cell + ")\"");
 
@@ -302,6 +312,8 @@ public class JobTests
         Assert.Equal(COMMON.ShopType.Blackcurrant, target.shop.shopType);
         Assert.Equal(COMMON.ShopType.Orange, blackcurrant.shop.shopType);
         Assert.Equal(COMMON.ShopType.Orange, blackcurrant.gridCellSaveData2x2.shopData.shopType);
+        Assert.False(target.timerIndicator.activeSelf);
+        Assert.True(blackcurrant.timerIndicator.activeSelf);
     }
 
     [Fact]
@@ -395,6 +407,17 @@ public class JobTests
         Assert.False(Find(buildingName).GetComponent<GridCell>().fruit.constructionInProgress);
         Assert.Equal(5f, Find(buildingName).GetComponent<GridCell>().fruit.harvestableAmount);
         Assert.False(Find(shopName).GetComponent<GridCell2x2>().shop.constructionInProgress);
+
+        Game.UpdateStorage(COMMON.FruitType.Orange, 5);
+        Run("click \"" + shopName + "\"", "click \"Shop panel/Not producing/Make juice\"", "click \"Shop panel/Close\"", "pause");
+        Restart();
+        Run("wait 0.1");
+        Assert.True(Find(shopName).GetComponent<GridCell2x2>().timerIndicator.activeSelf);
+        Run("pause");
+        Farm.MoveSaveTimeBack(TimeSpan.FromHours(1));
+        Restart();
+        Run("wait 0.1");
+        Assert.True(Find(shopName).GetComponent<GridCell2x2>().availableJuiceIndicator.activeSelf);
 
         Run("click \"Settings button\"", "click \"Settings/Reset progress\"", "wait 0.1");
         Assert.Equal(700, Coins);
@@ -497,18 +520,8 @@ public class JobTests
     public void J19_AnalyticsLogsTheProgressEvent()
     {
         NewGame();
-        StringWriter log = new StringWriter();
-        TextWriter error = Console.Error;
-        Console.SetError(log);
-        try
-        {
-            Run("click \"Analytics button\"");
-        }
-        finally
-        {
-            Console.SetError(error);
-        }
-        Assert.Contains("progress", log.ToString());
-        Assert.Contains("0.4", log.ToString());
+        string log = Log("click \"Analytics button\"");
+        Assert.Contains("progress", log);
+        Assert.Contains("0.4", log);
     }
 }
