@@ -260,12 +260,17 @@ public class CustomerScript : MonoBehaviour, IPointerUpHandler, IPointerDownHand
 
     /// <summary>
     /// Fruit index i maps to FruitType i + 1, since the fruit enum starts its real types at 1.
+    /// Juice index i maps to ShopType i + 1 in the same way.
     /// </summary>
     private void TransferCoins()
     {
         for (int i = 0; i < customerData.numFruitsRequired.Length; i++)
         {
             GameManager.instance.GiveFruits(customerData.numFruitsRequired[i], (COMMON.FruitType)(i + 1));
+        }
+        for (int i = 0; i < customerData.numJuiceRequired.Length; i++)
+        {
+            GameManager.instance.StoreJuice((COMMON.ShopType)(i + 1), -customerData.numJuiceRequired[i]);
         }
         GameManager.instance.GetCoins(customerData.coinsToGive);
     }

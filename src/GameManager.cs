@@ -55,6 +55,10 @@ public class GameManager : MonoBehaviour
     void Awake()
     {
         instance = this;
+        // The boosters are static and outlive a scene reload: a scene starts with them off, and
+        // only the save or the purchase flags turn them on.
+        COMMON.HarvestMultiplier = 1;
+        COMMON.startLevelOfFruits = 0;
     }
 
     SavedGameData SaveData

@@ -75,6 +75,7 @@ public class GridManager : MonoBehaviour
             doesSaveFileExist = false;
             GameManager.instance.SetCoins(GameManager.instance.startCoins);
             savedGameData.totalAvailableCoins = GameManager.instance.startCoins;
+            GameManager.instance.SetLevelAndPoints(savedGameData.currentLevelNumber, savedGameData.currentLevelPoints);
             CustomerManager.instance.CreateFirst10Customers();
         }
         

@@ -32,8 +32,6 @@ static class Farm
     public static void Restart()
     {
         PlayerLoop.Reset();
-        COMMON.HarvestMultiplier = 1;
-        COMMON.startLevelOfFruits = 0;
         UnityEngine.Random.InitState(7);
         SceneManager.RegisterScene(0, FarmScene.Build);
         PlayerLoop.LoadScene(0);

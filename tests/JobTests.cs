@@ -27,6 +27,7 @@ public class JobTests
 
         Assert.Equal("700", Text("Coins"));
         Assert.Equal(0, Game.currentLevelOfGame);
+        Assert.Equal("0/3", Text("Level points"));
         Assert.True(Find("Buy Apple").GetComponent<Button>().interactable);
         Assert.False(Find("Buy Banana").GetComponent<Button>().interactable);
         Assert.Equal("10", Text("Buy Apple/Price"));
@@ -330,10 +331,13 @@ public class JobTests
         Assert.False(Active("Customers/0/3"));
         Assert.True(Customer(0).gameobjectWhenAllItemsCollected.activeSelf);
 
+        Customer(0).customerData.numJuiceRequired[0] = 1;
+        Game.StoreJuice(COMMON.ShopType.Orange, 2);
         int apples = Apples;
         Run("click Customers/0", "click Customers/0/3/2/0");
         Assert.Equal(691, Coins);
         Assert.Equal(apples - 1, Apples);
+        Assert.Equal(1, Game.totalOrangeJuiceAvailable);
         Assert.Equal(9, GridManager.instance.savedGameData.savedCustomerData.Count);
         Run("wait 1.5");
         Assert.Equal("0:19", Text("Customers/9/3"));
@@ -453,6 +457,13 @@ public class JobTests
         Assert.Equal(1, COMMON.HarvestMultiplier);
         Assert.Equal(0, COMMON.startLevelOfFruits);
         Assert.Equal("basket", Find("Basket").GetComponent<Image>().sprite.name);
+
+        Run("click \"Double harvest button\"", "click \"Double harvest/Start\"", "click \"X seeds button\"", "click \"X seeds/Start\"");
+        Run("click \"Settings button\"", "click \"Settings/Reset progress\"", "wait 0.1");
+        GridCell plot = RipePlot("Apple");
+        Harvest(plot);
+        Assert.Equal(0, plot.fruit.numOfFruits);
+        Assert.Equal(5, Apples);
 
         PlayerPrefs.SetString("PermanentDoubleHarvest", "Yes");
         PlayerPrefs.SetString("PermanentDoubleSeeds", "Yes");
