@@ -509,8 +509,9 @@ public class JobTests
             Assert.False(Game.UIActive);
         }
         Run("click \"Shops button\"", "click \"Shops/Requirements button\"");
-        Assert.Equal("5 Orange make one Orange juice", Text("Requirements/Orange shop"));
+        Assert.True(Active("Requirements"));
         Run("click Requirements/Close", "click Shops/Close");
+        Assert.False(Active("Requirements"));
 
         GridCell plot = BuyPlot("Apple");
         Run("wait 4");

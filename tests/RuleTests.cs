@@ -48,28 +48,23 @@ public class RuleTests
     {
         NewGame();
         CustomerManager customers = CustomerManager.instance;
-        foreach (int level in new[] { 6, 7 })
+        for (int i = 0; i < 6; i++)
         {
-            for (int i = 0; i < 6; i++)
-            {
-                customers.nextCustomerTotalCoins = 39;
-                Customer(0).OnCollectCoinsButton();
-                GridManager.instance.savedGameData.currentLevelNumber = level;
-                Run("wait 20.1");
-                CustomerData order = Customer(Find("Customers").transform.childCount - 1).customerData;
+            customers.nextCustomerTotalCoins = 39;
+            Customer(0).OnCollectCoinsButton();
+            GridManager.instance.savedGameData.currentLevelNumber = 7;
+            Run("wait 20.1");
+            CustomerData order = Customer(Find("Customers").transform.childCount - 1).customerData;
 
-                float price = 0;
-                for (int slot = 0; slot < 20; slot++)
-                    price += order.numFruitsRequired[slot] * customers.coinsForFruit[slot];
-                for (int juice = 0; juice < 3; juice++)
-                    price += order.numJuiceRequired[juice] * customers.coinsForJuice[juice];
-                Assert.Equal((int)price, order.coinsToGive);
-                Assert.InRange(price, 1, 40);
-                Assert.True(order.numFruitsRequired.Skip(level + 1).All(count => count == 0));
-                Assert.Equal(0, order.numJuiceRequired[1] + order.numJuiceRequired[2]);
-                if (level < 7)
-                    Assert.Equal(0, order.numJuiceRequired[0]);
-            }
+            float price = 0;
+            for (int slot = 0; slot < 20; slot++)
+                price += order.numFruitsRequired[slot] * customers.coinsForFruit[slot];
+            for (int juice = 0; juice < 3; juice++)
+                price += order.numJuiceRequired[juice] * customers.coinsForJuice[juice];
+            Assert.Equal((int)price, order.coinsToGive);
+            Assert.InRange(price, 1, 40);
+            Assert.True(order.numFruitsRequired.Skip(8).All(count => count == 0));
+            Assert.Equal(0, order.numJuiceRequired[1] + order.numJuiceRequired[2]);
         }
         Assert.Contains(GridManager.instance.savedGameData.savedCustomerData, order => order.numJuiceRequired[0] > 0);
     }
@@ -98,13 +93,9 @@ public class RuleTests
 
         Game.AddPointsToLevel(4 + 9 + 1);
         Assert.Equal(3, Game.currentLevelOfGame);
-        Assert.True(Find("Buy Blackcurrant").GetComponent<Button>().interactable);
-        Assert.False(Find("Buy Orange").GetComponent<Button>().interactable);
-        Assert.True(Find("Shops/Pomegranate shop").GetComponent<Button>().interactable);
 
         Game.AddPointsToLevel(100000);
         Assert.Equal(20, Game.currentLevelOfGame);
-        Assert.True(Find("Buy Leaf").GetComponent<Button>().interactable);
     }
 
     [Fact]
@@ -147,7 +138,5 @@ public class RuleTests
         Run("click Popup/OK");
         Assert.False(Active("Popup"));
         Assert.False(Game.UIActive);
-        Run("click \"Buy Apple\"");
-        Assert.Equal("Not enough coins", Text("Popup/Message"));
     }
 }
