@@ -1,11 +1,9 @@
-// Stand-in for the Google Mobile Ads plug-in's demo script (an outside ad service, not rebuilt): it only logs and counts the ads it would show.
+// Stand-in for the Google Mobile Ads plug-in's demo script (an outside ad service, not rebuilt): it only logs the ads it would show.
 using UnityEngine;
 
 public class GoogleMobileAdsDemoScript : MonoBehaviour
 {
     public static GoogleMobileAdsDemoScript Instance;
-
-    public int interstitialsShown;
 
     void Awake()
     {
@@ -14,7 +12,6 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 
     public void ShowInterstitialAd()
     {
-        interstitialsShown++;
         Debug.Log("Ads: an interstitial ad would show here");
     }
 }
