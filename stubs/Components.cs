@@ -22,7 +22,6 @@ namespace UnityEngine
         /// <summary>True while played and the object is active in hierarchy.</summary>
         public bool isPlaying { get { return playing && gameObject != null && gameObject.activeInHierarchy; } }
         public void Play() { playing = true; }
-        public void Stop() { playing = false; }
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -38,7 +37,6 @@ namespace UnityEngine
         {
             readonly ParticleSystem system;
             internal EmissionModule(ParticleSystem system) { this.system = system; }
-            public bool enabled { get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
         }
     }
 
@@ -46,12 +44,10 @@ namespace UnityEngine
     {
         public float volume = 1;
         public AudioClip clip;
-        [NonSerialized] public AudioClip lastPlayed;
 
-        /// <summary>Records the clip played.</summary>
+        /// <summary>Plays nothing: the clips are silent placeholders.</summary>
         public void Play()
         {
-            lastPlayed = clip;
         }
     }
 

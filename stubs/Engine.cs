@@ -21,7 +21,6 @@ namespace UnityEngine
 
         /// <summary>Destroys a GameObject or Component at the end of the frame.</summary>
         public static void Destroy(Object obj) { PlayerLoop.ScheduleDestroy(obj, 0); }
-        public static void Destroy(Object obj, float delay) { PlayerLoop.ScheduleDestroy(obj, delay); }
     }
 
     public sealed class GameObject : Object
@@ -119,7 +118,6 @@ namespace UnityEngine
         public string tag { get { return go.tag; } set { go.tag = value; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 
         internal virtual bool EnabledFlag { get { return true; } }
     }

@@ -53,7 +53,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
 
         /// <summary>Removes the listeners added by code; the persistent ones stay.</summary>
         public void RemoveAllListeners() { calls.Clear(); }
@@ -71,7 +70,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
 
         public void Invoke(T0 arg0)

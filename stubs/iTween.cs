@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>A tween runs as a component added to its target GameObject and advances in Update.</summary>
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInSine, easeOutSine, easeInOutSine, spring, punch }
+    public enum EaseType { linear }
     public enum LoopType { none, loop, pingPong }
 
     [NonSerialized] float from, to, duration, elapsed;
@@ -75,15 +75,6 @@ public class iTween : MonoBehaviour
 
     float Ease(float t)
     {
-        switch (easeType)
-        {
-            case EaseType.easeInQuad: return t * t;
-            case EaseType.easeOutQuad: return t * (2 - t);
-            case EaseType.easeInOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-            case EaseType.easeInSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-            case EaseType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
-            case EaseType.easeInOutSine: return (1 - (float)Math.Cos(t * Math.PI)) / 2;
-            default: return t;
-        }
+        return t;
     }
 }
