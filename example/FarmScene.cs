@@ -64,9 +64,7 @@ public static class FarmScene
             fruitSprite.constructionSprite = new Sprite(type + " seedling");
             sprites.fruitSprites.allFruits[i - 1] = fruitSprite;
         }
-        sprites.leafSprites = sprites.fruitSprites.allFruits[(int)COMMON.FruitType.Leaf - 1].Sprites;
         sprites.nullSprite = new Sprite("coin");
-        sprites.greenGround = new[] { new Sprite("grass 0"), new Sprite("grass 1") };
         sprites.brownGround = new[] { new Sprite("ground 0"), new Sprite("ground 1") };
         sprites.buyGridCellSprite = new Sprite("for sale");
         sprites.buyGridPriceSprite = new Sprite("price tag");
@@ -151,8 +149,8 @@ public static class FarmScene
         GameObject storageButton = ButtonObject("Storage button", main.transform, ui, "ToggleStorageScreen", 1200, 40);
         ButtonObject("Settings button", main.transform, ui, "ToggleSettingsScreen", 1240, 620);
         ButtonObject("Shops button", main.transform, ui, "ToggleShopsPurchaseScreen", 1120, 40);
-        GameObject doubleHarvestButton = ButtonObject("Double harvest button", main.transform, ui, "ToggleDoubleHarvestScreen", 1040, 40);
-        GameObject doubleSeedsButton = ButtonObject("X seeds button", main.transform, ui, "ToggleXSeedsPanelScreen", 960, 40);
+        ButtonObject("Double harvest button", main.transform, ui, "ToggleDoubleHarvestScreen", 1040, 40);
+        ButtonObject("X seeds button", main.transform, ui, "ToggleXSeedsPanelScreen", 960, 40);
         GameObject doubleHarvestTimer = Node("Double harvest timer", main.transform, 1040, 80);
         Label("Time", doubleHarvestTimer.transform, "");
         doubleHarvestTimer.SetActive(false);
@@ -176,9 +174,7 @@ public static class FarmScene
         ui.mainGameplayScreen = new MainGameplayScreen();
         ui.mainGameplayScreen.screen = main;
         ui.mainGameplayScreen.storageBtn = storageButton;
-        ui.mainGameplayScreen.doubleSeedsBtn = doubleSeedsButton;
         ui.mainGameplayScreen.doubleSeedsGameobject = doubleSeedsTimer;
-        ui.mainGameplayScreen.xFruitsBtn = doubleHarvestButton;
         ui.mainGameplayScreen.xFruitsTimerGameobject = doubleHarvestTimer;
         ui.mainGameplayScreen.coinsDestinationPos = coinsTarget;
         ui.mainScrollRect = farm.GetComponent<ScrollRect>();
@@ -187,7 +183,6 @@ public static class FarmScene
         GameObject settings = Panel("Settings", canvas, ui, "ToggleSettingsScreen");
         sound.toggleMusicGameobject = SoundToggle("Music", settings.transform, sound, "ToggleMusic");
         sound.toggleSoundGameojbect = SoundToggle("Sound", settings.transform, sound, "ToggleSoundEffects");
-        sound.toggleNotificationGameobejct = SoundToggle("Notifications", settings.transform, null, null);
         ButtonObject("Reset progress", settings.transform, grid, "ResetProgress");
         ui.settingsScreen = new SettingsScreen();
         ui.settingsScreen.screen = settings;
@@ -256,9 +251,6 @@ public static class FarmScene
         ui.shopPropertiesScreen.notProducingJuicePanel = Node("Not producing", shopPanel.transform);
         ButtonObject("Make juice", ui.shopPropertiesScreen.notProducingJuicePanel.transform, grid, "OnClickCreateJuice");
         ui.shopPropertiesScreen.underConstructionPanel = Node("Under construction", shopPanel.transform);
-        ui.shopPropertiesScreen.accelerateButton = Node("Accelerate", shopPanel.transform);
-        ui.shopPropertiesPanelNormal = new Sprite("shop panel");
-        ui.shopPropertiesPanelBig = new Sprite("shop panel big");
         shopPanel.SetActive(false);
 
         GameObject doubleHarvest = Panel("Double harvest", canvas, ui, "ToggleDoubleHarvestScreen");
@@ -297,7 +289,6 @@ public static class FarmScene
         ui.tutorialScreen.screen = tutorialScreen;
         ui.tutorialScreen.allTutorialBGParent = backgrounds;
         ui.tutorialScreen.handGameobject = ImageObject("Hand", tutorialScreen.transform, new Sprite("hand")).gameObject;
-        ui.tutorialScreen.chatBubbleGameobject = Node("Chat bubble", tutorialScreen.transform);
         tutorial.startPosForHandGameobject = Node("Hand start", tutorialScreen.transform);
         tutorial.finalPosForHandGameobject = Node("Hand end", tutorialScreen.transform);
         tutorial.xDiffForStartPosGameobject = 10;
@@ -456,10 +447,7 @@ public static class FarmScene
         sound.groundFruitSource = Node("Ground source", soundObject.transform).AddComponent<AudioSource>();
         sound.UISource = Node("UI source", soundObject.transform).AddComponent<AudioSource>();
         sound.moneyClip = new AudioClip("money");
-        sound.btnClip = new AudioClip("button");
         sound.groundFruitStartDragClip = new AudioClip("pick up");
-        sound.fruitProduceClip = new AudioClip("produce");
-        sound.fruitCollectGrassClip = new AudioClip("collect");
         sound.pop1 = new AudioClip("pop 1");
         sound.pop2 = new AudioClip("pop 2");
         sound.pop3 = new AudioClip("pop 3");
@@ -471,7 +459,7 @@ public static class FarmScene
     /// </summary>
     static GameObject SoundToggle(string name, Transform parent, Object target, string method)
     {
-        GameObject toggle = target == null ? Node(name, parent) : ButtonObject(name, parent, target, method);
+        GameObject toggle = ButtonObject(name, parent, target, method);
         ImageObject("Background", toggle.transform, null);
         Label("Label", toggle.transform, name);
         Label("On", toggle.transform, "on");
