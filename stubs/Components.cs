@@ -17,14 +17,13 @@ namespace UnityEngine
     {
         [NonSerialized] bool playing;
         [SerializeField] internal int maxParticles = 1000;
-        [SerializeField] internal bool emissionEnabled = true;
 
         /// <summary>True while played and the object is active in hierarchy.</summary>
         public bool isPlaying { get { return playing && gameObject != null && gameObject.activeInHierarchy; } }
         public void Play() { playing = true; }
 
         public MainModule main { get { return new MainModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule(this); } }
+        public EmissionModule emission { get { return new EmissionModule(); } }
 
         public struct MainModule
         {
@@ -35,8 +34,6 @@ namespace UnityEngine
 
         public struct EmissionModule
         {
-            readonly ParticleSystem system;
-            internal EmissionModule(ParticleSystem system) { this.system = system; }
         }
     }
 

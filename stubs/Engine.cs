@@ -95,7 +95,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName) { Messages.Send(this, methodName, false, null); }
         public void SendMessage(string methodName, object value) { Messages.Send(this, methodName, true, value); }
 
         /// <summary>Stand-in API for the scene builder: takes this root out of the scene; its hierarchy is then a prefab.</summary>

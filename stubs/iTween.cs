@@ -7,13 +7,12 @@ using UnityEngine;
 public class iTween : MonoBehaviour
 {
     public enum EaseType { linear }
-    public enum LoopType { none, loop, pingPong }
+    public enum LoopType { none, pingPong }
 
     [NonSerialized] float from, to, duration, elapsed;
     [NonSerialized] GameObject updateTarget;
     [NonSerialized] string updateMethod;
     [NonSerialized] LoopType loopType;
-    [NonSerialized] EaseType easeType;
     [NonSerialized] bool backwards, stopped;
 
     /// <summary>A Hashtable of key, value pairs.</summary>
@@ -26,7 +25,7 @@ public class iTween : MonoBehaviour
 
     /// <summary>
     /// Each frame sends the value going from "from" to "to" over "time" seconds to the "onupdate" method of "onupdatetarget"
-    /// (default: target); "looptype" none stops at the end, loop restarts, pingPong goes back and forth.
+    /// (default: target); "looptype" none stops at the end, pingPong goes back and forth; the easing is linear.
     /// </summary>
     public static void ValueTo(GameObject target, Hashtable args)
     {
@@ -37,7 +36,6 @@ public class iTween : MonoBehaviour
         tween.updateTarget = args["onupdatetarget"] as GameObject ?? target;
         tween.updateMethod = args["onupdate"] as string;
         tween.loopType = args["looptype"] is LoopType loop ? loop : LoopType.none;
-        tween.easeType = args["easetype"] is EaseType ease ? ease : EaseType.linear;
     }
 
     /// <summary>Ends all tweens of target.</summary>
@@ -69,12 +67,7 @@ public class iTween : MonoBehaviour
             }
         }
         float t = duration > 0 ? elapsed / duration : 1;
-        float value = from + (to - from) * Ease(backwards ? 1 - t : t);
+        float value = from + (to - from) * (backwards ? 1 - t : t);
         if (updateMethod != null) updateTarget.SendMessage(updateMethod, value);
-    }
-
-    float Ease(float t)
-    {
-        return t;
     }
 }
