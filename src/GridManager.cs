@@ -287,7 +287,7 @@ public class GridManager : MonoBehaviour
             if (timeLeft <= 0)
             {
                 shopToLoad.isProducing = false;
-                shopToLoad.quantityOfJuiceReady += shopToLoad.juiceQuantityPerCycle;
+                shopToLoad.quantityOfJuiceReady = _gridSaveData2x2.shopData.quantityJuiceReady + shopToLoad.juiceQuantityPerCycle;
                 _gridSaveData2x2.shopData.isProducing = false;
                 _gridSaveData2x2.shopData.quantityJuiceReady = shopToLoad.quantityOfJuiceReady;
             }

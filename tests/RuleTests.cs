@@ -106,13 +106,14 @@ public class RuleTests
         GridCell plot = BuyPlot("Apple");
         Run("click \"Shops button\"", "click \"Shops/Orange shop\"", "wait 60.1");
         GridCell2x2 shop = Shops().Single();
-        Game.UpdateStorage(COMMON.FruitType.Orange, 5);
-        Run("click \"" + shop.name + "\"", "click \"Shop panel/Not producing/Make juice\"", "pause");
+        Game.UpdateStorage(COMMON.FruitType.Orange, 10);
+        Run("click \"" + shop.name + "\"", "click \"Shop panel/Not producing/Make juice\"", "wait 300.1");
+        Run("click \"Shop panel/Not producing/Make juice\"", "pause");
         string plotName = plot.name;
 
         MoveSaveTimeBack(TimeSpan.FromSeconds(400));
         Restart();
-        Assert.True(Find(shop.name).GetComponent<GridCell2x2>().shop.quantityOfJuiceReady > 0);
+        Assert.Equal(2, Find(shop.name).GetComponent<GridCell2x2>().shop.quantityOfJuiceReady);
         Assert.True(Find(plotName).GetComponent<GridCell>().fruit.maxCapacity);
 
         Harvest(Find(plotName).GetComponent<GridCell>());
