@@ -95,7 +95,7 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, object value) { Messages.Send(this, methodName, true, value); }
+        public void SendMessage(string methodName, object value) { Messages.Send(this, methodName, value); }
 
         /// <summary>Stand-in API for the scene builder: takes this root out of the scene; its hierarchy is then a prefab.</summary>
         public void MakePrefab()
@@ -381,7 +381,7 @@ namespace UnityEngine
 
         static readonly Dictionary<Type, Messages> byType = new Dictionary<Type, Messages>();
         static readonly Dictionary<(Type, string), Action<object>> byName = new Dictionary<(Type, string), Action<object>>();
-        static readonly Dictionary<(Type, string, bool), MethodInfo> sendTargets = new Dictionary<(Type, string, bool), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> sendTargets = new Dictionary<(Type, string), MethodInfo>();
 
         internal static Messages For(Type t)
         {
@@ -438,16 +438,16 @@ namespace UnityEngine
         }
 
         /// <summary>SendMessage: calls the method on every component of go that has it (with the value if it takes one).</summary>
-        internal static void Send(GameObject go, string name, bool hasValue, object value)
+        internal static void Send(GameObject go, string name, object value)
         {
             bool received = false;
             foreach (Component c in go.components.ToArray())
             {
                 Type t = c.GetType();
-                if (!sendTargets.TryGetValue((t, name, hasValue), out MethodInfo m))
+                if (!sendTargets.TryGetValue((t, name), out MethodInfo m))
                 {
-                    m = hasValue ? Find(t, name, 1) ?? Find(t, name, 0) : Find(t, name, 0);
-                    sendTargets[(t, name, hasValue)] = m;
+                    m = Find(t, name, 1) ?? Find(t, name, 0);
+                    sendTargets[(t, name)] = m;
                 }
                 if (m == null) continue;
                 received = true;
