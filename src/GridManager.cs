@@ -479,6 +479,8 @@ public class GridManager : MonoBehaviour
         {
             int currentX = availableGridCells[i].gridX;
             int currentY = availableGridCells[i].gridY;
+            if (currentX + 1 >= numColumns || currentY + 1 >= numRows)
+                continue;
 
             GridCell bottomRightGridCell = GetGridCellInList(currentX + 1, currentY);
             if (bottomRightGridCell.isLocked || bottomRightGridCell.isOccupied)

@@ -215,6 +215,14 @@ public class JobTests
         Run("click \"GridCell (46)\"");
         Assert.True(Cell(46).isLocked);
         Assert.Equal("Not enough coins", Text("Popup/Message"));
+
+        Game.SetCoins(6600);
+        Run("click Popup/OK");
+        foreach (int cell in new[] { 91, 92, 93, 94, 95, 96, 97, 98, 99, 119 })
+            Run("click \"GridCell (" + cell + ")\"");
+        Assert.DoesNotContain("Exception", Log("click \"GridCell (139)\""));
+        Assert.False(Cell(139).isLocked);
+        Assert.Equal(0, Coins);
     }
 
     [Fact]
