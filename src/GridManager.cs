@@ -450,7 +450,7 @@ public class GridManager : MonoBehaviour
             }
             else
             {
-                GridSaveData2x2 tempGridSaveData2x2 = new GridSaveData2x2(gridX, gridY, gridParent.transform.GetChild(i).name, i);
+                GridSaveData2x2 tempGridSaveData2x2 = new GridSaveData2x2(gridX, gridY, gridParent2x2.GetChild(i).name, i);
                 savedGameData.Add(tempGridSaveData2x2);
                 cell.gridCellSaveData2x2 = tempGridSaveData2x2;
             }
@@ -1133,8 +1133,15 @@ public class GridManager : MonoBehaviour
         {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open(Application.persistentDataPath + "/" + SaveFileName, FileMode.Open);
-            SavedGameData data = (SavedGameData)bf.Deserialize(file);
-            file.Close();
+            SavedGameData data;
+            try
+            {
+                data = (SavedGameData)bf.Deserialize(file);
+            }
+            finally
+            {
+                file.Close();
+            }
 
             for(int i=0;i<data.allGridCellsData.Count;i++)
             {
