@@ -125,7 +125,7 @@ public class Fruit
 
     public void ProduceFruits() //This should be only called in update only
     {
-        if (maxCapacity)
+        if (maxCapacity || !isProducing)
         {
             return;
         }
@@ -133,9 +133,9 @@ public class Fruit
         timeToMaxCapacity -= Time.deltaTime;
         harvestableAmount += Time.deltaTime/ productionRate;
 
-        // Recomputed from elapsed time in whole units of 10 seconds, overriding the increment
-        // above. Example: 120 total, 55 left, gives (120-55)/10 = 6.
-        harvestableAmount = (int)(((storageCapacity * productionRate)-timeToMaxCapacity) / 10);
+        // Recomputed from elapsed time in whole units of productionRate seconds, overriding the
+        // increment above. Example: rate 10, 120 total, 55 left, gives (120-55)/10 = 6.
+        harvestableAmount = (int)(((storageCapacity * productionRate)-timeToMaxCapacity) / productionRate);
 
         // Once full the plot stops advancing and holds exactly storageCapacity.
         if (timeToMaxCapacity <= 0)
