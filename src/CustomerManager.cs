@@ -87,9 +87,9 @@ public class CustomerManager : MonoBehaviour
                 randomNameIndex--;
         }
 
-        // A female pick of index 0 becomes -1 and is clamped to 0.
+        // A female pick of index 0 becomes -1 and moves to 1, the first female name.
         if (randomNameIndex < 0)
-            randomNameIndex = 0;
+            randomNameIndex = 1;
 
         return allNames[randomNameIndex];
     }
@@ -362,9 +362,9 @@ public class CustomerManager : MonoBehaviour
 
             for (int i = 0; i < coinsForFruitTempToRemove.Count; i++)
             {
-                // Removal is by price value, so fruits with the same price as an excluded one are
-                // dropped too, and list indices shift after removal.
-                coinsForFruitTemp.Remove(coinsForFruitTempToRemove[i]);
+                // Removal is by price value, from the end, so an allowed fruit that shares its
+                // price with an excluded one above it stays at its index.
+                coinsForFruitTemp.RemoveAt(coinsForFruitTemp.LastIndexOf(coinsForFruitTempToRemove[i]));
             }
 
 

@@ -277,8 +277,8 @@ public class CustomerScript : MonoBehaviour, IPointerUpHandler, IPointerDownHand
 
     public void SetCoinsToGive(int numCoins)
     {
-        coinsToGiveText.text = customerData.coinsToGive.ToString();
         customerData.SetCoinsToGive(numCoins);
+        coinsToGiveText.text = customerData.coinsToGive.ToString();
     }
 
     /// <summary>

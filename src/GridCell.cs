@@ -305,7 +305,7 @@ public class GridCell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         // Squares covered by a 2x2 machine do not produce.
         if (contains2x2Machine) return;
 
-        if (fruit.harvestableAmount >= 1)
+        if (fruit.harvestableAmount >= 1 && !isBeingDragged)
         {
             if (!starParticle.activeSelf)
             {
