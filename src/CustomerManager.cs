@@ -106,7 +106,7 @@ public class CustomerManager : MonoBehaviour
         {
             customerNumber++;
             int numApples;
-            GameObject newCustomer = Instantiate(GenericCustomerPrefab, customerParentTransform) as GameObject;
+            GameObject newCustomer = Instantiate(GenericCustomerPrefab, customerParentTransform);
 
             if (i < 3)
             {
@@ -147,7 +147,7 @@ public class CustomerManager : MonoBehaviour
             // customerNumber counts loaded customers, while each customer keeps its saved number.
             customerNumber++;
 
-            GameObject newCustomer = Instantiate(GenericCustomerPrefab, customerParentTransform) as GameObject;
+            GameObject newCustomer = Instantiate(GenericCustomerPrefab, customerParentTransform);
             newCustomer.GetComponent<CustomerScript>().customerData.SetFruitRequirements(COMMON.FruitType.Apple, GridManager.instance.savedGameData.savedCustomerData[i].numFruitsRequired[0]);
             newCustomer.GetComponent<CustomerScript>().SetCoinsToGive(GridManager.instance.savedGameData.savedCustomerData[i].coinsToGive);
             newCustomer.GetComponent<CustomerScript>().customerData.customerNumber = GridManager.instance.savedGameData.savedCustomerData[i].customerNumber;
@@ -207,7 +207,7 @@ public class CustomerManager : MonoBehaviour
     /// </summary>
     public void CreateNewCustomerWaiting()
     {
-        queuedCustomer = Instantiate(queuedCustomerPrefab, customerParentTransform) as GameObject;
+        queuedCustomer = Instantiate(queuedCustomerPrefab, customerParentTransform);
 
         CustomerCreationInProgress = true;
         customerTimer = new CustomerTimer();
@@ -232,7 +232,7 @@ public class CustomerManager : MonoBehaviour
 
 		if (numQueuedCustomers == 0)
 		{
-			queuedCustomer = Instantiate(queuedCustomerPrefab, customerParentTransform) as GameObject;
+			queuedCustomer = Instantiate(queuedCustomerPrefab, customerParentTransform);
 
 			CustomerCreationInProgress = true;
 			customerTimer = new CustomerTimer();
@@ -290,7 +290,7 @@ public class CustomerManager : MonoBehaviour
         if (CustomerCreationInProgress)
         {
             Destroy(queuedCustomer.gameObject);
-            GameObject newCustomer = Instantiate(GenericCustomerPrefab, customerParentTransform) as GameObject;
+            GameObject newCustomer = Instantiate(GenericCustomerPrefab, customerParentTransform);
 
             CustomerScript newCustomerScript = newCustomer.GetComponent<CustomerScript>();
 
@@ -491,7 +491,7 @@ public class CustomerManager : MonoBehaviour
 
             newCustomerScript.customerData.customerName = GetRandomName(newCustomerScript.customerData.customerSpriteIndex) + " 's " + allMealNames[UnityEngine.Random.Range(0, allMealNames.Length)];
             newCustomerScript.UpdateNameUI();
-            newCustomer.GetComponent<CustomerScript>().UpdateFruitsInfo();
+            newCustomerScript.UpdateFruitsInfo();
             newCustomerScript.CheckIfAvailableFruitsEnough();
             GridManager.instance.savedGameData.savedCustomerData.Add(newCustomerScript.customerData);
 
@@ -502,7 +502,7 @@ public class CustomerManager : MonoBehaviour
             }
             else
             {
-                queuedCustomer = Instantiate(queuedCustomerPrefab, customerParentTransform) as GameObject;
+                queuedCustomer = Instantiate(queuedCustomerPrefab, customerParentTransform);
 
                 CustomerCreationInProgress = true;
                 customerTimer = new CustomerTimer();

@@ -14,6 +14,6 @@ public class FirebaseAnalytics : MonoBehaviour
         Firebase.Analytics.FirebaseAnalytics.LogEvent
                     ("progress",
                     "percent",
-                    (float)0.4);
+                    0.4f);
     }
 }

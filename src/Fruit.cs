@@ -37,7 +37,7 @@ public class Fruit
         }
         else
         {
-            numOfFruits = (int)COMMON.startLevelOfFruits;
+            numOfFruits = COMMON.startLevelOfFruits;
         }
 
         type = fruitType;

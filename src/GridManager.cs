@@ -588,7 +588,7 @@ public class GridManager : MonoBehaviour
         }
 
         Debug.Log(droppedCell.name);
-        droppedCell.GetComponent<GridCell2x2>().SetShop(shop);
+        droppedCell.SetShop(shop);
         droppedCell.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 15);
 
         droppedCell.gridCellSaveData2x2.shopData = draggedCell.gridCellSaveData2x2.shopData;
@@ -613,10 +613,10 @@ public class GridManager : MonoBehaviour
     public void SwapShop2x2(GridCell2x2 draggedCell, GridCell2x2 droppedCell)
     {
         Shop shop1 = draggedCell.shop;
-        draggedCell.GetComponent<GridCell2x2>().SetShop(droppedCell.shop);
+        draggedCell.SetShop(droppedCell.shop);
         draggedCell.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 15);
 
-        droppedCell.GetComponent<GridCell2x2>().SetShop(shop1);
+        droppedCell.SetShop(shop1);
         droppedCell.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 15);
 
         SaveShopData temp = draggedCell.gridCellSaveData2x2.shopData;

@@ -148,7 +148,7 @@ public class UIManager : MonoBehaviour
         _instance = this;
 
         // Keeps the phone screen awake for the whole session.
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         settingsScreen.isScreenOn = false;
         settingsScreen.screen.SetActive(settingsScreen.isScreenOn);
