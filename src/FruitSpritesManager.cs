@@ -55,8 +55,7 @@ public class FruitSpritesManager : MonoBehaviour
     void Awake()
     {
         instance = this;
-        int E = 1;
-        Debug.Log("E:" + E);
+        Debug.Log("E:1");
     }
 
     public int GetFruitSpriteCount(COMMON.FruitType type)

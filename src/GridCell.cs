@@ -323,7 +323,6 @@ public class GridCell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         if (starParticle.activeSelf)
         {
             var main = starParticle.GetComponent<ParticleSystem>().main;
-            var emission = starParticle.GetComponent<ParticleSystem>().emission;
             // Star count scales with how full storage is, up to 15 when full. Example: 2 of 5
             // stored gives (int)(0.4 * 15) = 6 particles.
             main.maxParticles = (int)(fruit.harvestableAmount / fruit.storageCapacity * 15);

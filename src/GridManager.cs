@@ -853,7 +853,7 @@ public class GridManager : MonoBehaviour
 
             if(fruit.constructionInProgress)
             {
-                occupiedGridCells[i].fruitChild.GetComponent<Image>().color = new Color32(120, 120, 120, 255); ;
+                occupiedGridCells[i].fruitChild.GetComponent<Image>().color = new Color32(120, 120, 120, 255);
                 continue;
             }
             
@@ -1152,7 +1152,6 @@ public class GridManager : MonoBehaviour
                 }
             }
 
-            savedGameData = new SavedGameData();
             savedGameData = data;
             
         }

@@ -23,17 +23,12 @@ namespace UnityEngine
         public void Play() { playing = true; }
 
         public MainModule main { get { return new MainModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule(); } }
 
         public struct MainModule
         {
             readonly ParticleSystem system;
             internal MainModule(ParticleSystem system) { this.system = system; }
             public int maxParticles { get { return system.maxParticles; } set { system.maxParticles = value; } }
-        }
-
-        public struct EmissionModule
-        {
         }
     }
 
