@@ -304,7 +304,7 @@ public class CustomerManager : MonoBehaviour
 
             List<float> coinsForFruitTemp = new List<float>(coinsForFruit);
             List<float> coinsForFruitTempToRemove = new List<float>();
-            List<float> coinForJuiceToRemove = new List<float>();
+            List<float> coinsForJuiceAvailable = new List<float>();
 
             // Juices unlock at levels 7, 12 and 15 and are eligible only if a single juice fits
             // the budget.
@@ -313,7 +313,7 @@ public class CustomerManager : MonoBehaviour
                 //Add Orange Juice
                 if(coinsForJuice[0]<= tempCurrentCoins)
                 {
-                    coinForJuiceToRemove.Add(coinsForJuice[0]);                   
+                    coinsForJuiceAvailable.Add(coinsForJuice[0]);                   
                 }
             }
             if(GameManager.instance.currentLevelOfGame >= 12)
@@ -321,7 +321,7 @@ public class CustomerManager : MonoBehaviour
                 //Add Blackcurrant Juice
                 if (coinsForJuice[1] <= tempCurrentCoins)
                 {
-                    coinForJuiceToRemove.Add(coinsForJuice[1]);
+                    coinsForJuiceAvailable.Add(coinsForJuice[1]);
                 }
             }
             if(GameManager.instance.currentLevelOfGame >= 15)
@@ -329,11 +329,11 @@ public class CustomerManager : MonoBehaviour
                 //Add Pomegranate Juice
                 if (coinsForJuice[2] <= tempCurrentCoins)
                 {
-                    coinForJuiceToRemove.Add(coinsForJuice[2]);
+                    coinsForJuiceAvailable.Add(coinsForJuice[2]);
                 }
             }
             bool juicesAvailable;
-            if (coinForJuiceToRemove.Count > 0)
+            if (coinsForJuiceAvailable.Count > 0)
             {
                 juicesAvailable = true;
             }
@@ -383,8 +383,8 @@ public class CustomerManager : MonoBehaviour
             bool containsJuice = false;
             if (juicesAvailable&&_randomNumOfFruitRequired<=2)
             {
-                currentJuiceIndex = UnityEngine.Random.Range(0, coinForJuiceToRemove.Count);
-                currentJuiceCoin = coinForJuiceToRemove[currentJuiceIndex];
+                currentJuiceIndex = UnityEngine.Random.Range(0, coinsForJuiceAvailable.Count);
+                currentJuiceCoin = coinsForJuiceAvailable[currentJuiceIndex];
                 containsJuice = true;              
             }
           

@@ -482,8 +482,8 @@ public class GridManager : MonoBehaviour
             if (currentX + 1 >= numColumns || currentY + 1 >= numRows)
                 continue;
 
-            GridCell bottomRightGridCell = GetGridCellInList(currentX + 1, currentY);
-            if (bottomRightGridCell.isLocked || bottomRightGridCell.isOccupied)
+            GridCell rightGridCell = GetGridCellInList(currentX + 1, currentY);
+            if (rightGridCell.isLocked || rightGridCell.isOccupied)
             {
                 continue;
             }
@@ -493,19 +493,19 @@ public class GridManager : MonoBehaviour
                     continue;
             }
 
-            GridCell topRightGridCell = GetGridCellInList(currentX, currentY + 1);
-            if (topRightGridCell.isLocked || topRightGridCell.isOccupied)
+            GridCell bottomGridCell = GetGridCellInList(currentX, currentY + 1);
+            if (bottomGridCell.isLocked || bottomGridCell.isOccupied)
             {
                 continue;
             }
-            GridCell topLEftGridCell = GetGridCellInList(currentX + 1, currentY + 1);
-            if (topLEftGridCell.isLocked || topLEftGridCell.isOccupied)
+            GridCell bottomRightGridCell = GetGridCellInList(currentX + 1, currentY + 1);
+            if (bottomRightGridCell.isLocked || bottomRightGridCell.isOccupied)
             {
                 continue;
             }
 
             GridCell2x2 gridCell2x2 = GetGridCell2x2InList(availableGridCells[i].gridX, availableGridCells[i].gridY);
-            gridCell2x2.Set(availableGridCells[i], bottomRightGridCell, topRightGridCell, topLEftGridCell);
+            gridCell2x2.Set(availableGridCells[i], rightGridCell, bottomGridCell, bottomRightGridCell);
             availableGridCells2x2.Add(gridCell2x2);
         }
     }
