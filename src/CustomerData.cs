@@ -11,7 +11,7 @@ public class CustomerData {
     /// One count per fruit type after Empty, indexed by (int)FruitType - 1; three juice slots,
     /// indexed like coinsForJuice.
     /// </summary>
-    public int[] numFruitsRequired = new int[20];
+    public int[] numFruitsRequired = new int[COMMON.totalNumOfFruits];
     public int[] numJuiceRequired = new int[3];
     public int coinsToGive;
     public int customerNumber;
